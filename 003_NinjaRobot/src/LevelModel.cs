@@ -84,7 +84,7 @@ namespace NinjaRobot
             g.Clear(Color.Black);
 
             // Draw tiles
-            foreach (var t in map)
+            foreach (Tile t in map)
             {
                 // Every TileTypes value needs an entry in tileTypeToImage, or the lookup throws.
                 g.DrawImage(tileTypeToImage[t.Type], t.X * Tile.Size,
