@@ -32,11 +32,11 @@ namespace NinjaRobot.Tests
             Assert.False(engine.IsSoundActive("a")); // carried on from 0.6 s, so it has ended
 
             engine.PlaySound("a");
-            Thread.Sleep(300);
+            Thread.Sleep(500);
             engine.StopSound("a");
             Assert.False(engine.IsSoundActive("a"));
             engine.PlaySound("a");
-            Thread.Sleep(800);
+            Thread.Sleep(700);
             Assert.True(engine.IsSoundActive("a")); // started again from the beginning
 
             engine.PlaySound("a", true);
