@@ -199,6 +199,8 @@ namespace NinjaRobot.Tests
             Assert.Equal(TileTypes.Empty, maps[0][1, 1].Type);
             Assert.NotEqual(0, maps[0].Enemies[0].X);
             Assert.Equal(maps[0].Name, copy.Name);
+
+            Assert.Equal(0, new Map().Width + new Map().Height + new Map().Copy().Width);
         }
     }
 }

@@ -80,6 +80,14 @@ namespace NinjaRobot.Tests
             Frames(level, 30);
             Assert.True(map.Player.X < 16);
             Assert.Equal(new PointF(0, 0.5f), map.Player.Gravity);
+
+            level = Level(16, 60, Directions.Down);
+            map.Player.VelocityX = -2;
+            Frames(level, 1);
+            level.ProcessKeyDown(new KeyEventArgs(Keys.ControlKey));
+            Frames(level, 1);
+            Assert.True(map.Player.Y < 55); // jumps away from the floor, not from the side wall
+            Assert.True(map.Player.X < 16);
         }
 
         [Fact]

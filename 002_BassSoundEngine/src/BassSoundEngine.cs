@@ -176,11 +176,6 @@ namespace BassSoundEngine
         {
             CheckName(name);
 
-            Bass.BASS_ChannelStop(soundIDLookup[name]);
-            // Stopping alone leaves the position where it was, so it is set back to zero here so
-            // that the next play starts from the beginning.
-            Bass.BASS_ChannelSetPosition(soundIDLookup[name], 0);
-
             //If the sound is repeating, stop it repeating
             lock (repeatingSounds)
             {
@@ -188,6 +183,11 @@ namespace BassSoundEngine
                 // repeating can be stopped as well.
                 repeatingSounds.Remove(name);
             }
+
+            Bass.BASS_ChannelStop(soundIDLookup[name]);
+            // Stopping alone leaves the position where it was, so it is set back to zero here so
+            // that the next play starts from the beginning.
+            Bass.BASS_ChannelSetPosition(soundIDLookup[name], 0);
         }
 
         /// <summary>

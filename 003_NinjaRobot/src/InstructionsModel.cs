@@ -24,6 +24,7 @@ namespace NinjaRobot
 
             Graphics g = Graphics.FromImage(returnBitmap);
             g.Clear(Color.Black);
+            g.Dispose();
 
             // Starts one full canvas height down, so the image scrolls in from the bottom.
             this.offset = returnBitmap.Height;
@@ -35,6 +36,7 @@ namespace NinjaRobot
             Graphics g = Graphics.FromImage(returnBitmap);
             g.Clear(Color.Black);
             g.DrawImage(Resources.Instructions, 0, (int)offset);
+            g.Dispose();
 
             return returnBitmap;
         }

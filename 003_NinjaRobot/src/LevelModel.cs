@@ -102,6 +102,7 @@ namespace NinjaRobot
                     Rectangle.Truncate(map.Player.Rect));
             else
                 g.DrawImage(Resources.robot, Rectangle.Truncate(map.Player.Rect));
+            g.Dispose();
 
             return renderSurface;
         }
@@ -444,8 +445,6 @@ namespace NinjaRobot
             // Clears the jump even when the gravity does not change.
             isJumping = false;
 
-            map.Player.GravityDirection = direction;
-
             PointF newGravity = PointF.Empty;
 
             switch (direction)
@@ -475,6 +474,7 @@ namespace NinjaRobot
             // stays silent.
             if(map.Player.Gravity != newGravity && newGravity != PointF.Empty)
             {
+                map.Player.GravityDirection = direction;
                 map.Player.Gravity = newGravity;
                 SoundEngine.Instance.PlaySound(Constants.Gravity);
             }

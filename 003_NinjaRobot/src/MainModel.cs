@@ -29,8 +29,10 @@ namespace NinjaRobot
         {
             lastCommercialTime = DateTime.MinValue;
             // The map file is read from the working directory when the model is constructed.
-            StreamReader sr = new StreamReader("maps.nrwg");
-            maps = (List<Map>)xs.Deserialize(sr);
+            using (StreamReader sr = new StreamReader("maps.nrwg"))
+            {
+                maps = (List<Map>)xs.Deserialize(sr);
+            }
             
             Intro();
         }

@@ -110,7 +110,7 @@ namespace NinjaRobot
         /// </summary>
         private void CheckTilesArray()
         {
-            if (tilesArray == null && tileList.Count > 0)
+            if (tilesArray == null && tileList != null && tileList.Count > 0)
             {
                 tilesArray = new Tile[Max(tileList, tile => tile.X) + 1, Max(tileList, tile => tile.Y) + 1];
                 tileList.ForEach(t => tilesArray[t.X, t.Y] = t);

@@ -37,6 +37,7 @@ namespace NinjaRobot
             returnBitmap = new Bitmap(Resources.Credits.Width, Resources.Credits.Width);
             Graphics g = Graphics.FromImage(returnBitmap);
             g.Clear(Color.Black);
+            g.Dispose();
             offset = returnBitmap.Height;
         }
 
@@ -62,6 +63,7 @@ namespace NinjaRobot
 
             Graphics g = Graphics.FromImage(returnBitmap);
             g.DrawImage(Resources.Credits, 0, (int)(offset));
+            g.Dispose();
             return returnBitmap;
         }
 
