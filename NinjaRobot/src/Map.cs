@@ -37,11 +37,9 @@ namespace NinjaRobot
                     tileList = new List<Tile>();
                     if (TilesArray != null)
                     {
-                        Tile t;
                         foreach (Tile tile in TilesArray)
                         {
-                            t = tile;
-                            tileList.Add(t);
+                            tileList.Add(tile);
                         }
                     }
                 }
