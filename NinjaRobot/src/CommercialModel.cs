@@ -21,7 +21,7 @@ namespace NinjaRobot
             this.model = model;
             image = new Bitmap(100, 100);
             this.g = Graphics.FromImage(image);
-            commercialName = SoundEngine.PlayCategorySound("commercial");
+            commercialName = SoundEngine.PlayCategorySound(Constants.CommercialCategory);
         }
 
         public Bitmap Update()

@@ -20,9 +20,9 @@ namespace NinjaRobot
             this.model = model;
             // The intro music is not restarted if it is already playing, for example when coming
             // back from the instructions.
-            if (!SoundEngine.Instance.IsSoundActive("intro"))
+            if (!SoundEngine.Instance.IsSoundActive(Constants.Intro))
             {
-                SoundEngine.Instance.PlaySound("intro", true);
+                SoundEngine.Instance.PlaySound(Constants.Intro, true);
             }
             startTime = DateTime.Now;
         }
@@ -48,7 +48,7 @@ namespace NinjaRobot
         {
             if (shouldStartGame)
             {
-                SoundEngine.Instance.StopSound("intro");
+                SoundEngine.Instance.StopSound(Constants.Intro);
                 model.StartGame();
             }
             if ((DateTime.Now - startTime).TotalSeconds > 30)

@@ -152,24 +152,24 @@ namespace NinjaRobot
             SoundEngine.SetInstance(new BassSoundEngine.BassSoundEngine());
             Thread.Sleep(4000);
             Activate();
-            SoundEngine.Instance.LoadSound("intro", "Sound/Music/01 - Someplace in London.mp3");
-            SoundEngine.Instance.LoadSound("ending", "Sound/Music/07 - Cristina asleep.mp3");
+            SoundEngine.Instance.LoadSound(Constants.Intro, "Sound/Music/01 - Someplace in London.mp3");
+            SoundEngine.Instance.LoadSound(Constants.Ending, "Sound/Music/07 - Cristina asleep.mp3");
 
             // Each matching file becomes a numbered member of its category, such as "music0" or
             // "music1", in the order the files are returned.
             foreach (string file in Directory.GetFiles("Sound/Music", "*level*"))
             {
-                SoundEngine.AddSoundToCategory("music", file);
+                SoundEngine.AddSoundToCategory(Constants.MusicCategory, file);
             }
-            SoundEngine.Instance.LoadSound("jump", "Sound/jump1.wav");
-            SoundEngine.Instance.LoadSound("gravity", "Sound/gravity2.wav");
+            SoundEngine.Instance.LoadSound(Constants.Jump, "Sound/jump1.wav");
+            SoundEngine.Instance.LoadSound(Constants.Gravity, "Sound/gravity2.wav");
             foreach (string file in Directory.GetFiles("Sound", "commercial*.wav"))
             {
-                SoundEngine.AddSoundToCategory("commercial", file);
+                SoundEngine.AddSoundToCategory(Constants.CommercialCategory, file);
             }
             foreach (string file in Directory.GetFiles("Sound", "died*.wav"))
             {
-                SoundEngine.AddSoundToCategory("died", file);
+                SoundEngine.AddSoundToCategory(Constants.DiedCategory, file);
             }
             
             model = new MainModel();

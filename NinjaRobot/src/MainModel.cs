@@ -46,7 +46,7 @@ namespace NinjaRobot
             // so the music keeps cycling.
             if (currentLevelMusic != null && !musicIsPaused && !SoundEngine.Instance.IsSoundActive(currentLevelMusic))
             {
-                currentLevelMusic = SoundEngine.PlayCategorySound("music");
+                currentLevelMusic = SoundEngine.PlayCategorySound(Constants.MusicCategory);
             }
             // CheckState runs first, so it may replace currentModel, and the frame is then drawn
             // by the new model.
@@ -102,7 +102,7 @@ namespace NinjaRobot
             {
                 SoundEngine.Instance.StopSound(currentLevelMusic);
             }
-            currentLevelMusic = SoundEngine.PlayCategorySound("music");
+            currentLevelMusic = SoundEngine.PlayCategorySound(Constants.MusicCategory);
         }
 
         internal void NextLevel()

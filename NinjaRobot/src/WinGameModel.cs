@@ -31,7 +31,7 @@ namespace NinjaRobot
             this.model = model;
             canRestart = false;
             keyPressed = false;
-            SoundEngine.Instance.PlaySound("ending", true);
+            SoundEngine.Instance.PlaySound(Constants.Ending, true);
             // The canvas is square, using the credits width for both sides. The offset starts at
             // the bottom edge so the credits rise into view from below.
             returnBitmap = new Bitmap(Resources.Credits.Width, Resources.Credits.Width);
@@ -85,7 +85,7 @@ namespace NinjaRobot
                 if ((DateTime.Now - endTime).TotalSeconds > 5)
                 {
                     model.Intro();
-                    SoundEngine.Instance.StopSound("ending");
+                    SoundEngine.Instance.StopSound(Constants.Ending);
                 }
             }
         }
