@@ -80,32 +80,32 @@ namespace NinjaRobot
         {
             if (Direction == Directions.Right)
             {
-                Directions newDirection = model.Move(this, new PointF(1, 0), false);
-                if (newDirection == Directions.Right)
+                Directions blockedDirection = model.Move(this, new PointF(1, 0), false);
+                if (blockedDirection == Directions.Right)
                 {
                     Direction = Directions.Left;
                 }
             }
             if (Direction == Directions.Left)
             {
-                Directions newDirection = model.Move(this, new PointF(-1, 0), false);
-                if (newDirection == Directions.Left)
+                Directions blockedDirection = model.Move(this, new PointF(-1, 0), false);
+                if (blockedDirection == Directions.Left)
                 {
                     Direction = Directions.Right;
                 }
             }
             if (Direction == Directions.Up)
             {
-                Directions newDirection = model.Move(this, new PointF(0, -1), false);
-                if (newDirection == Directions.Up)
+                Directions blockedDirection = model.Move(this, new PointF(0, -1), false);
+                if (blockedDirection == Directions.Up)
                 {
                     Direction = Directions.Down;
                 }
             }
             if (Direction == Directions.Down)
             {
-                Directions newDirection = model.Move(this, new PointF(0, 1), false);
-                if (newDirection == Directions.Down)
+                Directions blockedDirection = model.Move(this, new PointF(0, 1), false);
+                if (blockedDirection == Directions.Down)
                 {
                     Direction = Directions.Up;
                 }
