@@ -115,8 +115,6 @@ namespace NinjaRobot
             }
         }
 
-        private delegate int MaxDelegate(Tile t);
-
         private int Max(IEnumerable<Tile> collection, MaxDelegate del)
         {
             // An empty collection returns Int32.MinValue. CheckTilesArray avoids this case by
